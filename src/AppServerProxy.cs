@@ -157,19 +157,19 @@ namespace ClientGateway
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] objData;
-            // Any value other than DBNull must already be an object[], because otherwise the cast
-            // throws InvalidCastException, which is reported as a COMException.
-            if (!(Data is DBNull))
-            {
-                objData = (object[])Data;
-            }
-            else
-            {
-                objData = new object[1] { "" };
-            }
+            object[] objData = null;
             try
             {
+                // Any value other than DBNull must already be an object[], because otherwise the cast
+                // throws InvalidCastException, which is reported as a COMException.
+                if (!(Data is DBNull))
+                {
+                    objData = (object[])Data;
+                }
+                else
+                {
+                    objData = new object[1] { "" };
+                }
                 return com.AS_DataRequest(ProviderName, objData);
             }
             catch (FaultException ex)
