@@ -3,9 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
-using System.ServiceModel;
 using AppServer;
-using ClientGateway;
 using Xunit;
 
 namespace ClientGateway.Tests
