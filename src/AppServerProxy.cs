@@ -50,9 +50,10 @@ namespace ClientGateway
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            // A CommunicationException or TimeoutException triggers one reconnect, a new login and
-            // a single retry; a failure during the retry is not caught here and reaches the caller
-            // as a raw exception.
+            // A CommunicationException or TimeoutException triggers one reconnect and a new login,
+            // but no retry, because the server may already have applied the delta; the failure is
+            // then reported as a COMException. A failure during the reconnect is not caught here
+            // and reaches the caller as a raw exception.
             Object returnObject;
             try
             {
@@ -73,25 +74,13 @@ namespace ClientGateway
             }
             catch (CommunicationException ex)
             {
-                // The same arguments are resent, so the server may apply the delta twice if the
-                // first call reached it before the connection failed.
                 this.InicializaServer();
-                returnObject = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (returnObject == null)
-                {
-                    return DBNull.Value;
-                }
-                return returnObject;
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
             catch (TimeoutException ex)
             {
                 this.InicializaServer();
-                returnObject = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (returnObject == null)
-                {
-                    return DBNull.Value;
-                }
-                return returnObject;
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
             catch (Exception ex)
             {

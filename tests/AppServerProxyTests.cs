@@ -3,7 +3,10 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
+using System.Threading;
 using AppServer;
+using ClientGateway.ServiceReference;
 using Xunit;
 
 namespace ClientGateway.Tests
@@ -21,6 +24,65 @@ namespace ClientGateway.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return port;
+        }
+
+        /// <summary>
+        /// Opens the stand-in behind a relay: the proxy connects to the relay's port, which passes its
+        /// connections on to the stand-in. Once DropNextReply is set, the relay closes the proxy's
+        /// connection when the server's next reply comes, as a network failure after the server has
+        /// acted does.
+        /// </summary>
+        private sealed class Relay : IDisposable
+        {
+            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            private readonly ServiceHost host = new ServiceHost(typeof(AppServerStandIn));
+            public volatile bool DropNextReply;
+
+            public Relay()
+            {
+                listener.Start();
+                Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                int serverPort = FreePort();
+                // The stand-in listens on a port of its own, under the address the proxy calls.
+                host.AddServiceEndpoint(typeof(IAppServerWcf), new NetTcpBinding(SecurityMode.None),
+                    "net.tcp://localhost:" + Port + "/IAppServerWcf", new Uri("net.tcp://localhost:" + serverPort + "/IAppServerWcf"));
+                host.Open();
+                Start(() =>
+                {
+                    while (true)
+                    {
+                        var client = listener.AcceptTcpClient();
+                        var server = new TcpClient("localhost", serverPort);
+                        Start(() => Pass(client, server, false));
+                        Start(() => Pass(server, client, true));
+                    }
+                });
+            }
+
+            public int Port { get; private set; }
+
+            private static void Start(ThreadStart work)
+            {
+                new Thread(() => { try { work(); } catch (Exception) { } }) { IsBackground = true }.Start();
+            }
+
+            private void Pass(TcpClient from, TcpClient to, bool replies)
+            {
+                var buffer = new byte[65536];
+                int read;
+                while ((read = from.GetStream().Read(buffer, 0, buffer.Length)) > 0 && !(replies && DropNextReply))
+                {
+                    to.GetStream().Write(buffer, 0, read);
+                }
+                DropNextReply = false;
+                to.Close();
+            }
+
+            public void Dispose()
+            {
+                listener.Stop();
+                host.Close();
+            }
         }
 
         private static AppServerProxy LoggedIn(int port)
@@ -58,9 +120,8 @@ namespace ClientGateway.Tests
         [Fact]
         public void ProviderData()
         {
-            int port = FreePort();
-            using (AppServerStandIn.Open(port))
-            using (var proxy = LoggedIn(port))
+            using (var relay = new Relay())
+            using (var proxy = LoggedIn(relay.Port))
             {
                 var packet = new byte[] { 1, 2, 3 };
                 int errorCount, recsOut;
@@ -70,6 +131,12 @@ namespace ClientGateway.Tests
                 Assert.Equal(packet, proxy.AS_GetRecords("Clientes", -1, out recsOut, 0, null, ref parameters, ref owner));
                 Assert.Equal("", parameters);
                 Assert.Contains("Clientes", ((string)proxy.AS_GetProviderNames()).Split(','));
+
+                // The server applies the delta, then the connection drops before its reply comes:
+                // the delta is not sent again.
+                relay.DropNextReply = true;
+                Assert.Throws<COMException>(() => proxy.AS_ApplyUpdates("Facturas", packet, -1, out errorCount, ref owner));
+                Assert.Equal(packet, proxy.AS_GetRecords("Facturas", -1, out recsOut, 0, null, ref parameters, ref owner));
             }
         }
 

@@ -88,7 +88,10 @@ namespace AppServer
             Call("AS_ApplyUpdates", ProviderName, Delta, MaxErrors, OwnerData);
             lock (data)
             {
-                data[ProviderName] = Delta;
+                // A delta adds its changes to the data packet the provider already holds.
+                object stored;
+                data.TryGetValue(ProviderName, out stored);
+                data[ProviderName] = stored == null ? Delta : ((byte[])stored).Concat((byte[])Delta).ToArray();
             }
             ErrorCount = 0;
             return null;
