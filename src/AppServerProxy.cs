@@ -536,7 +536,11 @@ namespace ClientGateway
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel without closing the old one.
+            // The old channel is aborted before it is replaced, so its connection is released.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = (new ServiceWrapper<IAppServerWcf>(valueA, valueB)).Channel;
         }
 
