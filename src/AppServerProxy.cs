@@ -306,17 +306,17 @@ namespace ClientGateway
             }
             catch (CommunicationException ex)
             {
-                // On connection loss or timeout, 0 is returned instead of throwing, with
-                // p_data_out set to 0 and the exception text placed in p_txtError.
+                // On connection loss or timeout, the failure code 1 is returned instead of throwing,
+                // with p_data_out set to 0 and the exception text placed in p_txtError.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0; 
+                return 1; 
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

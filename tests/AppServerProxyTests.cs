@@ -111,7 +111,7 @@ namespace ClientGateway.Tests
                 Assert.Equal(new object[] { "ana" }, (object[])dataOut);
 
                 host.Close();
-                Assert.Equal(0, proxy.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
+                Assert.Equal(1, proxy.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
                 Assert.Equal(0, dataOut);
                 Assert.False(string.IsNullOrEmpty(error));
             }
