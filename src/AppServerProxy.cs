@@ -38,8 +38,8 @@ namespace ClientGateway
         /// Connection arguments kept from Set_Appserver so InicializaServer can rebuild the channel
         /// with the same values.
         /// </summary>
-        private String g_valueA;
-        private String g_valueB;
+        private String g_host;
+        private String g_port;
 
         /// <summary>
         /// Message shown to the user when a call times out or the connection drops and no reconnect
@@ -534,8 +534,8 @@ namespace ClientGateway
 
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             // The old channel is aborted before it is replaced, so its connection is released.
             if (com != null)
             {
@@ -551,7 +551,7 @@ namespace ClientGateway
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(this.g_valueA,this.g_valueB);
+            this.Set_Appserver(this.g_host,this.g_port);
             var value=this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror);
             // A login result of 1 is raised as a COMException carrying the server's error text.
             if (value == 1)

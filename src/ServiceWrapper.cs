@@ -4,14 +4,14 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Builds the WCF channel of contract T to the application server at
-    /// net.tcp://valueA:valueB/(name of T); valueA is the host name and valueB the TCP port.
+    /// net.tcp://host:port/(name of T).
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var binding = new NetTcpBinding(SecurityMode.None);
-            var address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+            var address = new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name);
             Channel = new ChannelFactory<T>(binding, address).CreateChannel();
         }
 
