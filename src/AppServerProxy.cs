@@ -54,10 +54,9 @@ namespace ClientGateway
             // but no retry, because the server may already have applied the delta; the failure is
             // then reported as a COMException. A failure during the reconnect is not caught here
             // and reaches the caller as a raw exception.
-            Object returnObject;
             try
             {
-                returnObject =com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object returnObject = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (returnObject == null)
                 {
                     // A null result from the server is returned as DBNull so the COM client
@@ -104,7 +103,7 @@ namespace ClientGateway
             object[] data;
             // The contract requires object[], so a single value is wrapped in a one-element array
             // and an existing array is passed as is.
-            if ((Params is object[]) && !(Params is DBNull))
+            if (Params is object[])
             {
                 data = (object[])Params;
             }
@@ -294,9 +293,8 @@ namespace ClientGateway
             try
             {
                 this.g_data_in = p_data_in;                
-                var auxp_data_in = (object[])p_data_in;
                 object[] aux_p_data_out;
-                var value = com.ProgramLogin(auxp_data_in, out aux_p_data_out, out p_txtError);                
+                var value = com.ProgramLogin((object[])p_data_in, out aux_p_data_out, out p_txtError);                
                 p_data_out = aux_p_data_out;
                 return value;
             }
@@ -418,9 +416,8 @@ namespace ClientGateway
         {
             try
             {
-                var auxpArrPrograma = (object[])pArrPrograma;
                 object[] auxpDataOUT;
-                com.BuscarPathProgramaArreglo(auxpArrPrograma, pStParams, pStTipUsua, pStCodUsua, out auxpDataOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out auxpDataOUT);
                 pDataOUT = auxpDataOUT;
             }
             catch (FaultException ex)
@@ -445,9 +442,7 @@ namespace ClientGateway
         {
             try
             {
-                var auxpDataIN = (object[])pDataIN;                
-                var returnvalue = com.GenerarRMT(auxpDataIN);                
-                return returnvalue;                
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -471,8 +466,7 @@ namespace ClientGateway
         {
             try
             {
-                var auxpDataIN = (object[])pDataIN;                
-                com.AsignaEmpresa(auxpDataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -496,9 +490,8 @@ namespace ClientGateway
         {
             try
             {
-                var auxpDataIN = (object[])pDataIN;                
                 object[] auxpDataOUT;
-                var value=com.EjecutarSQL(auxpDataIN, out auxpDataOUT, out pStError);
+                var value = com.EjecutarSQL((object[])pDataIN, out auxpDataOUT, out pStError);
                 pDataOUT = auxpDataOUT;
                 return value;                
             }
@@ -511,18 +504,16 @@ namespace ClientGateway
                 // The same call pattern as the try block, run once more after a reconnect and a
                 // new login.
                 this.InicializaServer();
-                var auxpDataIN = (object[])pDataIN;
                 object[] auxpDataOUT;
-                var value = com.EjecutarSQL(auxpDataIN, out auxpDataOUT, out pStError);
+                var value = com.EjecutarSQL((object[])pDataIN, out auxpDataOUT, out pStError);
                 pDataOUT = auxpDataOUT;
                 return value;
             }
             catch (TimeoutException ex)
             {
                 this.InicializaServer();
-                var auxpDataIN = (object[])pDataIN;
                 object[] auxpDataOUT;
-                var value = com.EjecutarSQL(auxpDataIN, out auxpDataOUT, out pStError);
+                var value = com.EjecutarSQL((object[])pDataIN, out auxpDataOUT, out pStError);
                 pDataOUT = auxpDataOUT;
                 return value;
             }
@@ -541,7 +532,7 @@ namespace ClientGateway
             {
                 ((IClientChannel)com).Abort();
             }
-            com = (new ServiceWrapper<IAppServerWcf>(valueA, valueB)).Channel;
+            com = new ServiceWrapper<IAppServerWcf>(valueA, valueB).Channel;
         }
 
         /// <summary>
